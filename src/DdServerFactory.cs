@@ -10,7 +10,7 @@ namespace TalleRia.InterActive.Internal
 {
 	// The installed windows services will register themself as DataSync service container
 	// With SM DataSync Optimizer, the DataSync service will be the Cache service managing the bridge between the Backend & cached service(s)
-	public class DdServerFactory<C> : ServerFactory where C : class
+	public class DdServerFactory<C> : ServerFactory, IDdServerFactory where C : class
     {
         private static string ms_sModuleName = "DataSync.DdServerFactory";
         private ServiceHost _serviceHost;
@@ -23,7 +23,7 @@ namespace TalleRia.InterActive.Internal
             using (new DataSyncLogger(ms_sModuleName, "Open", String.Format("{0}, {1}, {2}, {3}", ip, channel, configuration.m_iPort, configuration.m_bSecured)))
             {
                 _channel = channel;
-                _channelName = String.Format("{0}://localhost:{1}/{2}", configuration.m_bSecured == true ? "https" : "net.tcp", configuration.m_iPort.ToString(), channel);
+                _channelName = String.Format("{0}://{1}:{2}/{3}", configuration.m_bSecured == true ? "https" : "net.tcp", ip, configuration.m_iPort.ToString(), channel);
                 _config = configuration;
 
                 Open(configuration.m_bSecured);
@@ -54,6 +54,11 @@ namespace TalleRia.InterActive.Internal
             {
                 return _channel;
             }
+        }
+
+        string IDdServerFactory.ServiceName()
+        {
+            return ServiceName();
         }
 
         public void Close()

@@ -65,7 +65,7 @@ namespace TalleRia.InterActive.Internal
             {
                 if (secured == false) // Unsecured net.tcp
                 {
-                    return new NetTcpBinding(SecurityMode.None)
+                    NetTcpBinding bind = new NetTcpBinding(SecurityMode.None)
                     {
                         MaxReceivedMessageSize = 0x7fffffff,
                         MaxBufferSize = int.MaxValue,
@@ -78,9 +78,11 @@ namespace TalleRia.InterActive.Internal
                             MaxNameTableCharCount = int.MaxValue,
                             MaxStringContentLength = int.MaxValue
                         },
-                        ReceiveTimeout = TimeSpan.MaxValue,
-                        ReliableSession = { InactivityTimeout = TimeOut }
+                        ReceiveTimeout = TimeSpan.MaxValue
                     };
+                    if (bind.ReliableSession != null) // Mono's NetTcpBinding has none
+                        bind.ReliableSession.InactivityTimeout = TimeOut;
+                    return bind;
                 }
                 else // Secured https with TLS
                 {
