@@ -45,9 +45,10 @@ static int is(int handle, enum kind kind)
 
 static int installed(const char *name)
 {
-    const char *list = getenv("ADVAPI32_STUB_SERVICES");
     size_t len = strlen(name);
-    for (const char *p = list; p && *p; p = strchr(p, ',') ? strchr(p, ',') + 1 : NULL) {
+    for (const char *p = getenv("ADVAPI32_STUB_SERVICES"); p != NULL; p = strchr(p, ',')) {
+        if (*p == ',')
+            p++;
         if (len > 0 && strncmp(p, name, len) == 0 && (p[len] == ',' || p[len] == '\0'))
             return 1;
     }
