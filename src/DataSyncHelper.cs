@@ -17,7 +17,7 @@ namespace TalleRia.InterActive.Internal
         {
             try
             {
-                return address.Remove(address.LastIndexOf(':'));
+                return address.Remove(address.LastIndexOf(':', address.Length - 1, TrunctedAddress(address).Length));
             }
             catch
             {

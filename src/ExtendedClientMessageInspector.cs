@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.Xml;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Reflection;
 
 namespace TalleRia.InterActive.Internal
 {
@@ -33,6 +34,7 @@ namespace TalleRia.InterActive.Internal
                 }
 
                 NetDataContractSerializer serializer = new NetDataContractSerializer();
+                serializer.Binder = new ExceptionBinder();
                 try
                 {
                     Object detail = serializer.ReadObject(r);
@@ -42,6 +44,20 @@ namespace TalleRia.InterActive.Internal
                 {
                     return null;
                 }
+            }
+        }
+        // Lets the detail name only exceptions and the plain values they hold.
+        private class ExceptionBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Assembly assembly = assemblyName == "0" ? typeof(object).Assembly : Assembly.Load(assemblyName);
+                Type type = assembly.GetType(typeName, true);
+                if (typeof(Exception).IsAssignableFrom(type) || type.IsPrimitive || type == typeof(string) || type == new Exception().Data.GetType())
+                {
+                    return type;
+                }
+                throw new SerializationException("Fault detail of type " + typeName + " is not an exception.");
             }
         }
         void IClientMessageInspector.AfterReceiveReply(ref Message reply, object correlationState)
@@ -66,11 +82,11 @@ namespace TalleRia.InterActive.Internal
 
                 if (customException == null)
                 {
+                    customException = new Exception("Problem during execution.");
                     try
                     {
                         MessageFault f = MessageFault.CreateFault(reply, int.MaxValue);
                         FaultException fe = new FaultException(f);
-                        customException = new Exception("Problem during execution.");
 
                         if (!String.IsNullOrEmpty(fe.Reason.ToString()))
                         {

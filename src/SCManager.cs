@@ -13,24 +13,24 @@ namespace TalleRia.InterActive.Internal
             RunCommand = (int)Advapi.SC_ACTION_TYPE.SC_ACTION_RUN_COMMAND
         }
 
-        int _hScm = 0;
-        int _hLock = 0;
-        int _hService = 0;
+        System.IntPtr _hScm = System.IntPtr.Zero;
+        System.IntPtr _hLock = System.IntPtr.Zero;
+        System.IntPtr _hService = System.IntPtr.Zero;
 
         public bool Open(string machineName, string serviceName)
         {
             try
             {
                 _hScm = Advapi.OpenSCManagerA(machineName, null, (int)Advapi.SCM_ACCESS_TYPE.SC_MANAGER_ALL_ACCESS);
-                if (_hScm == 0)
+                if (_hScm == System.IntPtr.Zero)
                     throw new System.Exception();
 
                 _hLock = Advapi.LockServiceDatabase(_hScm);
-                if (_hLock == 0)
+                if (_hLock == System.IntPtr.Zero)
                     throw new System.Exception();
 
                 _hService = Advapi.OpenServiceA(_hScm, serviceName, (int)Advapi.ACCESS_TYPE.SERVICE_ALL_ACCESS);
-                if (_hService == 0)
+                if (_hService == System.IntPtr.Zero)
                     throw new System.Exception();
             }
             catch
@@ -103,22 +103,22 @@ namespace TalleRia.InterActive.Internal
         private abstract class Advapi
         {
             [DllImport("Advapi32.dll")]
-            public static extern int OpenSCManagerA(string lpMachineName, string lpDatabaseName, int dwDesiredAccess);
+            public static extern System.IntPtr OpenSCManagerA(string lpMachineName, string lpDatabaseName, int dwDesiredAccess);
 
             [DllImport("Advapi32.dll")]
-            public static extern int OpenServiceA(int hSCManager, string lpServiceName, int dwDesiredAccess);
+            public static extern System.IntPtr OpenServiceA(System.IntPtr hSCManager, string lpServiceName, int dwDesiredAccess);
 
             [DllImport("Advapi32.dll")]
-            public static extern bool CloseServiceHandle(int handle);
+            public static extern bool CloseServiceHandle(System.IntPtr handle);
 
             [DllImport("Advapi32.dll")]
-            public static extern bool ChangeServiceConfig2A(int hService, int dwInfoLevel, SERVICE_FAILURE_ACTIONS lpInfo);
+            public static extern bool ChangeServiceConfig2A(System.IntPtr hService, int dwInfoLevel, SERVICE_FAILURE_ACTIONS lpInfo);
 
             [DllImport("Advapi32.dll")]
-            public static extern int LockServiceDatabase(int scmHandle);
+            public static extern System.IntPtr LockServiceDatabase(System.IntPtr scmHandle);
 
             [DllImport("Advapi32.dll")]
-            public static extern bool UnlockServiceDatabase(int lockHandle);
+            public static extern bool UnlockServiceDatabase(System.IntPtr lockHandle);
 
 
             public enum ACCESS_TYPE : int

@@ -28,6 +28,7 @@ namespace Backend.Tests
             Assert.Equal("host", DataSyncHelper.BaseAddress("tcp://host:8084"));
             Assert.Equal("host", DataSyncHelper.BaseAddress("http://host"));
             Assert.Equal("https://host", DataSyncHelper.AddressWithoutPort("https://host:443"));
+            Assert.Equal("http://host", DataSyncHelper.AddressWithoutPort("http://host"));
             Assert.Equal(8085, DataSyncHelper.Port("net.tcp:\\\\host:8085"));
         }
 

@@ -69,5 +69,24 @@ namespace Backend.Tests
             Assert.Equal(typeof(Exception), error.GetType());
             Assert.Equal(reason, error.Message);
         }
+
+        [Serializable]
+        private class NotAnException
+        {
+            public static bool Created;
+
+            [System.Runtime.Serialization.OnDeserialized]
+            private void OnDeserialized(System.Runtime.Serialization.StreamingContext context) { Created = true; }
+        }
+
+        [Fact]
+        public void DetailOfAnotherTypeIsNotCreatedAndTheReasonIsRethrown()
+        {
+            MessageFault fault = MessageFault.CreateFault(new FaultCode("Sender"), new FaultReason("Not an exception"),
+                new NotAnException(), new System.Runtime.Serialization.NetDataContractSerializer());
+            Exception error = AfterReceiveReply(Message.CreateMessage(MessageVersion.Soap12WSAddressing10, fault, null));
+            Assert.False(NotAnException.Created);
+            Assert.Equal("Not an exception", error.Message);
+        }
     }
 }

@@ -3,12 +3,14 @@
  * Mono loads it for SCManager's DllImport("Advapi32.dll"). It holds only the six functions that
  * SCManager calls. The installed services are the names listed, comma-separated, in the
  * environment variable ADVAPI32_STUB_SERVICES; OpenServiceA fails for any other name.
+ * Its handles are, as on Windows, pointers: the addresses of entries in its table.
  * ChangeServiceConfig2A changes nothing: it writes the failure actions it received as one
  * line to standard error.
  */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <stdint.h>
 
 #define SERVICE_CONFIG_FAILURE_ACTIONS 2
 #define MAX_HANDLES 64
@@ -23,24 +25,26 @@ typedef struct {
 } SERVICE_FAILURE_ACTIONS;
 
 enum kind { FREE, MANAGER, SERVICE, LOCK };
-static struct { enum kind kind; char name[256]; } handles[MAX_HANDLES];
-static int locked;
+struct handle { enum kind kind; char name[256]; };
+static struct handle handles[MAX_HANDLES];
+static struct handle *locked;
 
-static int new_handle(enum kind kind, const char *name)
+static struct handle *new_handle(enum kind kind, const char *name)
 {
     for (int i = 0; i < MAX_HANDLES; i++) {
         if (handles[i].kind == FREE) {
             handles[i].kind = kind;
             snprintf(handles[i].name, sizeof handles[i].name, "%s", name ? name : "");
-            return i + 1;
+            return &handles[i];
         }
     }
-    return 0;
+    return NULL;
 }
 
-static int is(int handle, enum kind kind)
+static int is(const struct handle *handle, enum kind kind)
 {
-    return handle > 0 && handle <= MAX_HANDLES && handles[handle - 1].kind == kind;
+    uintptr_t offset = (uintptr_t)handle - (uintptr_t)handles;
+    return offset < sizeof handles && offset % sizeof *handle == 0 && handle->kind == kind;
 }
 
 static int installed(const char *name)
@@ -55,50 +59,50 @@ static int installed(const char *name)
     return 0;
 }
 
-int OpenSCManagerA(const char *machine, const char *database, int access)
+struct handle *OpenSCManagerA(const char *machine, const char *database, int access)
 {
     return new_handle(MANAGER, machine);
 }
 
-int LockServiceDatabase(int manager)
+struct handle *LockServiceDatabase(struct handle *manager)
 {
     if (!is(manager, MANAGER) || locked)
-        return 0;
+        return NULL;
     locked = new_handle(LOCK, NULL);
     return locked;
 }
 
-int UnlockServiceDatabase(int lock)
+int UnlockServiceDatabase(struct handle *lock)
 {
     if (!is(lock, LOCK))
         return 0;
-    handles[lock - 1].kind = FREE;
-    locked = 0;
+    lock->kind = FREE;
+    locked = NULL;
     return 1;
 }
 
-int OpenServiceA(int manager, const char *name, int access)
+struct handle *OpenServiceA(struct handle *manager, const char *name, int access)
 {
     if (!is(manager, MANAGER) || name == NULL || !installed(name))
-        return 0;
+        return NULL;
     return new_handle(SERVICE, name);
 }
 
-int CloseServiceHandle(int handle)
+int CloseServiceHandle(struct handle *handle)
 {
     if (!is(handle, MANAGER) && !is(handle, SERVICE))
         return 0;
-    handles[handle - 1].kind = FREE;
+    handle->kind = FREE;
     return 1;
 }
 
-int ChangeServiceConfig2A(int service, int level, const SERVICE_FAILURE_ACTIONS *info)
+int ChangeServiceConfig2A(struct handle *service, int level, const SERVICE_FAILURE_ACTIONS *info)
 {
     static const char *types[] = { "None", "Restart", "Reboot", "RunCommand" };
     if (!is(service, SERVICE) || level != SERVICE_CONFIG_FAILURE_ACTIONS || info == NULL)
         return 0;
     fprintf(stderr, "Advapi32 stand-in: failure actions of %s: reset period %d, command '%s'",
-        handles[service - 1].name, info->dwResetPeriod, info->lpCommand ? info->lpCommand : "");
+        service->name, info->dwResetPeriod, info->lpCommand ? info->lpCommand : "");
     for (int i = 0; i < info->cActions; i++) {
         int type = info->lpsaActions[i].Type;
         fprintf(stderr, ", %s after %d ms", type >= 0 && type <= 3 ? types[type] : "?", info->lpsaActions[i].Delay);
