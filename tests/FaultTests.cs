@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
@@ -75,15 +76,15 @@ namespace Backend.Tests
         {
             public static bool Created;
 
-            [System.Runtime.Serialization.OnDeserialized]
-            private void OnDeserialized(System.Runtime.Serialization.StreamingContext context) { Created = true; }
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context) { Created = true; }
         }
 
         [Fact]
         public void DetailOfAnotherTypeIsNotCreatedAndTheReasonIsRethrown()
         {
             MessageFault fault = MessageFault.CreateFault(new FaultCode("Sender"), new FaultReason("Not an exception"),
-                new NotAnException(), new System.Runtime.Serialization.NetDataContractSerializer());
+                new NotAnException(), new NetDataContractSerializer());
             Exception error = AfterReceiveReply(Message.CreateMessage(MessageVersion.Soap12WSAddressing10, fault, null));
             Assert.False(NotAnException.Created);
             Assert.Equal("Not an exception", error.Message);
