@@ -67,9 +67,9 @@ namespace TalleRia.InterActive.Internal
                 {
                     NetTcpBinding bind = new NetTcpBinding(SecurityMode.None)
                     {
-                        MaxReceivedMessageSize = 0x7fffffff,
+                        MaxReceivedMessageSize = int.MaxValue,
                         MaxBufferSize = int.MaxValue,
-                        MaxBufferPoolSize = 0x7fffffff,
+                        MaxBufferPoolSize = int.MaxValue,
                         ReaderQuotas = 
                         {
                             MaxArrayLength = int.MaxValue,
@@ -92,8 +92,8 @@ namespace TalleRia.InterActive.Internal
                     bind.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
 
                     // Assign sizes to properties
-                    bind.MaxReceivedMessageSize = 0x7fffffff;
-                    bind.MaxBufferPoolSize = 0x7fffffff;
+                    bind.MaxReceivedMessageSize = int.MaxValue;
+                    bind.MaxBufferPoolSize = int.MaxValue;
 
                     bind.ReaderQuotas.MaxArrayLength = int.MaxValue;
                     bind.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
@@ -117,7 +117,7 @@ namespace TalleRia.InterActive.Internal
                 {
                     foreach (OperationDescription od in se.Contract.Operations)
                     {
-                        DataContractSerializerOperationBehavior dco = (DataContractSerializerOperationBehavior)od.Behaviors.Find<DataContractSerializerOperationBehavior>();
+                        DataContractSerializerOperationBehavior dco = od.Behaviors.Find<DataContractSerializerOperationBehavior>();
                         if (dco != null)
                         {
                             dco.MaxItemsInObjectGraph = int.MaxValue;
