@@ -58,7 +58,7 @@ namespace TalleRia.InterActive.Internal
             bool result = false;
             try
             {
-                Advapi.SERVICE_FAILURE_ACTIONS scLockStruct = new Advapi.SERVICE_FAILURE_ACTIONS();
+                Advapi.SERVICE_FAILURE_ACTIONS failureActions = new Advapi.SERVICE_FAILURE_ACTIONS();
 
                 ScActionArray array = new ScActionArray();
                 array.action1.Delay = delay;
@@ -68,18 +68,17 @@ namespace TalleRia.InterActive.Internal
                 array.action3.Delay = delay;
                 array.action3.Type = (Advapi.SC_ACTION_TYPE)action3;
 
-                scLockStruct.dwResetPeriod = resetPeriod;
-                scLockStruct.lpCommand = command;
-                scLockStruct.lpRebootMsg = null;
-                scLockStruct.cActions = 3;
+                failureActions.dwResetPeriod = resetPeriod;
+                failureActions.lpCommand = command;
+                failureActions.lpRebootMsg = null;
+                failureActions.cActions = 3;
 
-                System.IntPtr unmanagedStruct = new System.IntPtr();
-                unmanagedStruct = System.Runtime.InteropServices.Marshal.AllocHGlobal(
+                System.IntPtr unmanagedStruct = System.Runtime.InteropServices.Marshal.AllocHGlobal(
                                                       System.Runtime.InteropServices.Marshal.SizeOf(array));
                 System.Runtime.InteropServices.Marshal.StructureToPtr(array, unmanagedStruct, true);
-                scLockStruct.lpsaActions = unmanagedStruct;
+                failureActions.lpsaActions = unmanagedStruct;
 
-                result = Advapi.ChangeServiceConfig2A(_hService, (int)Advapi.INFO_LEVEL.SERVICE_CONFIG_FAILURE_ACTIONS, scLockStruct);
+                result = Advapi.ChangeServiceConfig2A(_hService, (int)Advapi.INFO_LEVEL.SERVICE_CONFIG_FAILURE_ACTIONS, failureActions);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(unmanagedStruct);
             }
             catch
