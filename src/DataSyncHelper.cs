@@ -26,14 +26,14 @@ namespace TalleRia.InterActive.Internal
         }
         public static string BaseAddress(string address)
         {
-            string address2 = TrunctedAddress(address);
+            string truncatedAddress = TrunctedAddress(address);
             try
             {
-                return address2.Substring(0, address2.IndexOf(':'));
+                return truncatedAddress.Substring(0, truncatedAddress.IndexOf(':'));
             }
             catch
             {
-                return address2;
+                return truncatedAddress;
             }
         }
         public static bool IsHTTPS(string address)
