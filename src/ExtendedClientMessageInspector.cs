@@ -37,8 +37,7 @@ namespace TalleRia.InterActive.Internal
                 serializer.Binder = new ExceptionBinder();
                 try
                 {
-                    Object detail = serializer.ReadObject(r);
-                    return detail;
+                    return serializer.ReadObject(r);
                 }
                 catch (System.IO.FileNotFoundException) // Non-serializable exceptions can cause this.
                 {

@@ -19,7 +19,7 @@ namespace TalleRia.InterActive.Internal
 
 		public SerializableInputChannel(TalleRia.Interop.SmIa.SInputChannel ic)
         {
-			this = (SerializableInputChannel)ic;
+			this = ic;
         }
 
         public static implicit operator SerializableInputChannel(TalleRia.Interop.SmIa.SInputChannel ic)
